@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RegisterGameDecal : MonoBehaviour
+{
+    void Start()
+    {
+        GameManager.RegDecal(this.gameObject);        
+    }
+}

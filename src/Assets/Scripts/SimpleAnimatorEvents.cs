@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SimpleAnimatorEvents : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AnimMessageRedirect : MonoBehaviour
+{
+    public GameObject MessageTarget;
+    public void Send(string Methodname){
+        if(MessageTarget != null){
+            MessageTarget.SendMessage(Methodname);
+        }
+    }
+}
