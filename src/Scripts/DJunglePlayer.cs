@@ -3,8 +3,8 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 
-using DJungle.Events;
-using DJungle.Utility;
+using ZallaRex.Events;
+using ZallaRex.Utility;
 
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;

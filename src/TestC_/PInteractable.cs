@@ -1,5 +1,5 @@
 using UnityEngine;
-using DJungle.Events;
+using ZallaRex.Events;
 public class PInteractable : MonoBehaviour {
     DJunglePlayer Player;
     public virtual void Start() {

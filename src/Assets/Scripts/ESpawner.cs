@@ -15,7 +15,7 @@ public class ESpawner:MonoBehaviour
     public static ESpawner Instance;
     public GameObject _Z_Runner, _Z_Ghost, _Z_Hydra, _Z_Berserker, _Z_Boss, _I_AMMOBOX;
     public Transform Dead_Zombies;
-    private ZallaRexPlayer _P_Component;
+    private DJunglePlayer _P_Component;
     //Zombie manager tasks
     private int _zm_Difficulty, _zm_Total, _zm_Remaining, _zm_Wave, BGMMode;
     private List<ZombieAI> _List_Z_AIs;
@@ -40,7 +40,7 @@ public class ESpawner:MonoBehaviour
         CharacterBase.DeathEv += CharacterBase_DeathEv;
         //Find player component
 #pragma warning disable
-        this._P_Component = GameObject.FindObjectOfType<ZallaRexPlayer>();
+        this._P_Component = GameObject.FindObjectOfType<DJunglePlayer>();
         ESpawner.Instance = this;
         StartCoroutine(ReadyNextWave());
     }
@@ -250,7 +250,7 @@ public class ESpawner:MonoBehaviour
         if (GM_Backend.PlayerDead) { yield break; }
 
         WFinish?.Invoke();
-        if (_zm_Wave > TotalWaves) { yield break; }
+        if (_zm_Wave > TotalWaves) { _P_Component.YouWin(); yield break; }
         AudioManager.Instance.PlayME("WaveComplete");
 
         int seconds = 60;

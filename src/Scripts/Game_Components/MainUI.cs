@@ -31,7 +31,7 @@ public class MainUI : MonoBehaviour {
 	Color C_TransparentBack = new Color(0f,0f,0f, 0.5f);
 	List< UI2DSprite > _spr_gicons = new List<UI2DSprite>();
 
-	static ZallaRexPlayer Player;
+	static DJunglePlayer Player;
 	private static MainUI _Instance;
 	public	static MainUI Instance
 	{
@@ -61,8 +61,8 @@ public class MainUI : MonoBehaviour {
 		CharacterBase.HPEv += new CharacterBase.EvHPChange( CharacterBase_HPEv );
 		CharacterBase.DeathEv += new CharacterBase.EvDeath(CharacterBase_DeathEv);
 
-		ZallaRexPlayer.PSyringeStat += new PlayerSyringeStat(ZallaRexPlayer_PSyringeStat);
-		ZallaRexPlayer.PScreenFX += new PlayerScreenEffect(ZallaRexPlayer_PScreenFX);
+		DJunglePlayer.PSyringeStat += new PlayerSyringeStat(ZallaRexPlayer_PSyringeStat);
+		DJunglePlayer.PScreenFX += new PlayerScreenEffect(ZallaRexPlayer_PScreenFX);
 
 		GameManager.ObjReg += new ObjectiveReg(GameManager_ObjReg);
 
@@ -118,8 +118,8 @@ public class MainUI : MonoBehaviour {
 		CharacterBase.HPEv -= new CharacterBase.EvHPChange( CharacterBase_HPEv );
 		CharacterBase.DeathEv -= new CharacterBase.EvDeath(CharacterBase_DeathEv);
 
-		ZallaRexPlayer.PSyringeStat -= new PlayerSyringeStat(ZallaRexPlayer_PSyringeStat);
-		ZallaRexPlayer.PScreenFX -= new PlayerScreenEffect(ZallaRexPlayer_PScreenFX);
+		DJunglePlayer.PSyringeStat -= new PlayerSyringeStat(ZallaRexPlayer_PSyringeStat);
+		DJunglePlayer.PScreenFX -= new PlayerScreenEffect(ZallaRexPlayer_PScreenFX);
 
 		GameManager.ObjReg -= new ObjectiveReg(GameManager_ObjReg);
 
@@ -289,7 +289,7 @@ public class MainUI : MonoBehaviour {
 
 	public void Init()
 	{
-		 Player = GM_Backend.PlayerObject.GetComponent<ZallaRexPlayer>();
+		 Player = GM_Backend.PlayerObject.GetComponent<DJunglePlayer>();
 	}
 
 	private void ZallaRexPlayer_evWChange ( WeaponProperties WProp )
@@ -456,7 +456,7 @@ public class MainUI : MonoBehaviour {
 	private void UpdateCrossHairs ()
 	{
 		if ( CMode == CrossHairMode.Hide ) return;
-		float P_ActualAccuracy	= GM_Backend.PlayerObject.GetComponent<ZallaRexPlayer>().ActualAcc;
+		float P_ActualAccuracy	= GM_Backend.PlayerObject.GetComponent<DJunglePlayer>().ActualAcc;
 	
 		float InverseRatioAcc	= (100 - P_ActualAccuracy) / 100f;
 		float OffsetValue		= InverseRatioAcc * 250;

@@ -32,6 +32,7 @@ public class TestMapFunction : MonoBehaviour {
 					HiddenSpawnSpots.Add( target );
 				}
 			}
+		StartCoroutine( SpawnConstant() );
 	}
 
 	IEnumerator SpawnConstant()

@@ -47,11 +47,11 @@ public class GM_Backend : Singleton<GM_Backend>
         }
     }
 
-    static ZallaRexPlayer _PlayerComp = null;
-    public static ZallaRexPlayer PlayerComp { 
+    static DJunglePlayer _PlayerComp = null;
+    public static DJunglePlayer PlayerComp { 
         get
         {
-            if (_PlayerComp == null) _PlayerComp = PlayerObject.GetComponent<ZallaRexPlayer>();
+            if (_PlayerComp == null) _PlayerComp = PlayerObject.GetComponent<DJunglePlayer>();
             return _PlayerComp;
         }
     }

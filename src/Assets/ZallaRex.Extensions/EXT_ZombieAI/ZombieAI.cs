@@ -63,7 +63,7 @@ public class ZombieAI : CharacterBase
 
     public bool DummyMode = false;
 
-    protected static ZallaRexPlayer PlayerObj;
+    protected static DJunglePlayer PlayerObj;
     private static bool PGrabbed = false;
     protected float TrackTargDist;
 
@@ -380,7 +380,7 @@ public class ZombieAI : CharacterBase
         }
     }
 
-    public virtual IEnumerator BasicAttack(uint Ticks)
+    public virtual IEnumerator BasicAttack(uint Ticks = 1)
     {
         if (isAttackLocked()) yield break;
 

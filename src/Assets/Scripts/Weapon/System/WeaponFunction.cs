@@ -42,7 +42,7 @@ public class WeaponFunction : MonoBehaviour {
     public AudioSource FireAS;
 
     protected Coroutine ReloadRoutine, AutoFireRoutine, GetOrHideRoutine, UnlockFireRoutine;
-    public static ZallaRexPlayer Player;
+    public static DJunglePlayer Player;
 
     protected bool FireLock;
     [HideInInspector]
@@ -167,17 +167,17 @@ public class WeaponFunction : MonoBehaviour {
     }
     #endregion
     #region PlayerState Fix
-    public void SetFromPlayerStat(ZallaRexPlayer.PlayerMovementStat Stat) {
+    public void SetFromPlayerStat(DJunglePlayer.PlayerMovementStat Stat) {
         switch (Stat) {
-            case ZallaRexPlayer.PlayerMovementStat.Running:
+            case DJunglePlayer.PlayerMovementStat.Running:
                 CAnim.SetBool("Running", true);
                 CAnim.SetBool("Moving", true);
                 break;
-            case ZallaRexPlayer.PlayerMovementStat.Walking:
+            case DJunglePlayer.PlayerMovementStat.Walking:
                 CAnim.SetBool("Running", false);
                 CAnim.SetBool("Moving", true);
                 break;
-            case ZallaRexPlayer.PlayerMovementStat.Standing:
+            case DJunglePlayer.PlayerMovementStat.Standing:
                 CAnim.SetBool("Running", false);
                 CAnim.SetBool("Moving", false);
                 break;
