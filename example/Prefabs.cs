@@ -8,7 +8,7 @@ using static Example.Build;
 
 namespace Example
 {
-    static class Prefabs
+    public static class Prefabs
     {
         public static GameObject Runner, Ghost, Hydra, Berserker, King, AmmoBox, BulletEffect, Grenade;
         public static GameObject[] CrateWeapons;
@@ -98,7 +98,7 @@ namespace Example
             Mesh("Torso");
             Collider Joint(string key, Collider shape, bool limb, float healthMult)
             {
-                shape.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+                Add<Rigidbody>(shape.gameObject, r => { r.isKinematic = true; r.mass = 8f; r.drag = 0.5f; });
                 if (limb)
                 {
                     var gib = Obj(key + " Gib", shape.gameObject);

@@ -13,13 +13,6 @@ namespace UnityEngine.Rendering.PostProcessing
 		public bool overrideState;
 		public T value;
 
-		public ParameterOverride() { }
-
-		public ParameterOverride( T value )
-		{
-			this.value = value;
-		}
-
 		/// <summary> Sets the value and marks it overridden. </summary>
 		public virtual void Override( T x )
 		{
@@ -29,18 +22,10 @@ namespace UnityEngine.Rendering.PostProcessing
 	}
 
 	[Serializable]
-	public sealed class FloatParameter : ParameterOverride<float>
-	{
-		public FloatParameter() { }
-		public FloatParameter( float value ) : base( value ) { }
-	}
+	public sealed class FloatParameter : ParameterOverride<float> { }
 
 	[Serializable]
-	public sealed class ColorParameter : ParameterOverride<Color>
-	{
-		public ColorParameter() { }
-		public ColorParameter( Color value ) : base( value ) { }
-	}
+	public sealed class ColorParameter : ParameterOverride<Color> { }
 
 	/// <summary> The settings of one effect in a profile. </summary>
 	[Serializable]
@@ -53,26 +38,26 @@ namespace UnityEngine.Rendering.PostProcessing
 	[Serializable]
 	public sealed class ColorGrading : PostProcessEffectSettings
 	{
-		public ColorParameter colorFilter = new ColorParameter( Color.white );
+		public ColorParameter colorFilter = new ColorParameter { value = Color.white };
 	}
 
 	[Serializable]
 	public sealed class DepthOfField : PostProcessEffectSettings
 	{
-		public FloatParameter focusDistance = new FloatParameter( 10f );
+		public FloatParameter focusDistance = new FloatParameter { value = 10f };
 	}
 
 	[Serializable]
 	public sealed class Grain : PostProcessEffectSettings
 	{
-		public FloatParameter size = new FloatParameter( 1f );
+		public FloatParameter size = new FloatParameter { value = 1f };
 	}
 
 	[Serializable]
 	public sealed class Vignette : PostProcessEffectSettings
 	{
-		public FloatParameter intensity = new FloatParameter( 0f );
-		public ColorParameter color = new ColorParameter( Color.black );
+		public FloatParameter intensity = new FloatParameter { value = 0f };
+		public ColorParameter color = new ColorParameter { value = Color.black };
 	}
 
 	/// <summary> A set of effect settings, at most one of each type. </summary>

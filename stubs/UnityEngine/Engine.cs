@@ -31,11 +31,14 @@ namespace UnityEngine
 
         internal static IEnumerable<Object> Find(Type type)
         {
-            foreach (var g in Objects.ToArray())
+            int count = Objects.Count;
+            for (int i = 0; i < count && i < Objects.Count; i++)
             {
+                var g = Objects[i];
                 if (g.m_Destroyed || g.m_Asset || !g.activeInHierarchy) continue;
                 if (type == typeof(GameObject)) { yield return g; continue; }
-                foreach (var c in g.m_Components.ToArray()) if (type.IsInstanceOfType(c) && !c.m_Destroyed) yield return c;
+                var list = g.m_Components;
+                for (int j = 0; j < list.Count; j++) if (type.IsInstanceOfType(list[j]) && !list[j].m_Destroyed) yield return list[j];
             }
         }
 
@@ -308,14 +311,21 @@ namespace UnityEngine
             finally { SynchronizationContext.SetSynchronizationContext(previous); }
         }
 
+        /// <summary> Posted continuations run on the loop; while an async void method awaits, a frame waits a
+        /// little for it, as Unity's real-time frames would. </summary>
         sealed class FrameContext : SynchronizationContext
         {
             readonly ConcurrentQueue<Tuple<SendOrPostCallback, object>> queue = new ConcurrentQueue<Tuple<SendOrPostCallback, object>>();
-            public override void Post(SendOrPostCallback d, object state) { queue.Enqueue(Tuple.Create(d, state)); }
+            readonly SemaphoreSlim posted = new SemaphoreSlim(0);
+            int pending;
+            public override void Post(SendOrPostCallback d, object state) { queue.Enqueue(Tuple.Create(d, state)); posted.Release(); }
             public override void Send(SendOrPostCallback d, object state) { d(state); }
             public override SynchronizationContext CreateCopy() { return this; }
+            public override void OperationStarted() { Interlocked.Increment(ref pending); }
+            public override void OperationCompleted() { Interlocked.Decrement(ref pending); }
             internal void Run()
             {
+                if (queue.IsEmpty && Volatile.Read(ref pending) > 0) posted.Wait(200);
                 int n = queue.Count;
                 while (n-- > 0 && queue.TryDequeue(out var item))
                 {

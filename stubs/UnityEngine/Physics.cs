@@ -21,7 +21,7 @@ namespace UnityEngine
         }
         public static implicit operator int(LayerMask mask) { return mask.value; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
-        public static int NameToLayer(string layerName) { return Array.IndexOf(Names, layerName); }
+        public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Names, layerName); }
         public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? Names[layer] ?? "" : ""; }
         public static int GetMask(params string[] layerNames)
         {
@@ -115,11 +115,11 @@ namespace UnityEngine
                 t = (o.y - a.y) / -d.y;
                 return t <= max;
             }
-            float s0 = Sdf(o);
-            if (s0 < 0f || (s0 < 1e-4f && Vector3.Dot(Normal(o), d) >= 0f)) return false;
             var oc = o - Center;
             float R = Radius + 1e-3f, bb = Vector3.Dot(oc, d), disc = bb * bb - (oc.sqrMagnitude - R * R);
-            if (disc < 0f) return false;
+            if (disc < 0f || -bb + MathF.Sqrt(disc) < 0f) return false;
+            float s0 = Sdf(o);
+            if (s0 < 0f || (s0 < 1e-4f && Vector3.Dot(Normal(o), d) >= 0f)) return false;
             float sq = MathF.Sqrt(disc), end = Math.Min(-bb + sq, max);
             t = Math.Max(0f, -bb - sq);
             for (int i = 0; i < 160 && t <= end; i++)
@@ -153,13 +153,22 @@ namespace UnityEngine
         /// <summary> World pose of a transform in one walk up the hierarchy (scale ignored). </summary>
         internal static void Pose(Transform t, out Vector3 p, out Quaternion q)
         {
-            p = Vector3.zero;
-            q = Quaternion.identity;
-            for (; t != null; t = t.m_Parent)
+            // p = local position + local rotation * p, q = local rotation * q, up to the root; in plain floats, as it runs often
+            float px = 0f, py = 0f, pz = 0f, qx = 0f, qy = 0f, qz = 0f, qw = 1f;
+            for (; !ReferenceEquals(t, null); t = t.m_Parent)
             {
-                p = t.m_LocalPosition + t.m_LocalRotation * p;
-                q = t.m_LocalRotation * q;
+                var r = t.m_LocalRotation;
+                var l = t.m_LocalPosition;
+                float tx = 2f * (r.y * pz - r.z * py), ty = 2f * (r.z * px - r.x * pz), tz = 2f * (r.x * py - r.y * px);
+                px += l.x + r.w * tx + r.y * tz - r.z * ty;
+                py += l.y + r.w * ty + r.z * tx - r.x * tz;
+                pz += l.z + r.w * tz + r.x * ty - r.y * tx;
+                float x = r.w * qx + r.x * qw + r.y * qz - r.z * qy, y = r.w * qy - r.x * qz + r.y * qw + r.z * qx;
+                float z = r.w * qz + r.x * qy - r.y * qx + r.z * qw, w = r.w * qw - r.x * qx - r.y * qy - r.z * qz;
+                qx = x; qy = y; qz = z; qw = w;
             }
+            p = new Vector3(px, py, pz);
+            q = new Quaternion(qx, qy, qz, qw);
         }
         internal Shape CapsuleAlong(Vector3 center, float radius, float height, Vector3 localAxis, bool worldAxis)
         {
@@ -577,6 +586,24 @@ namespace UnityEngine
 
         static readonly HashSet<Pair> Triggers = new HashSet<Pair>(), Contacts = new HashSet<Pair>();
         static List<Ent> s_Ents;
+        /// <summary> Broad phase: the step's colliders by cell of their bounding sphere's centre; big ones apart. </summary>
+        const float Cell = 4f;
+        static readonly Dictionary<(int, int, int), List<Ent>> s_Grid = new Dictionary<(int, int, int), List<Ent>>();
+        static readonly List<Ent> s_Big = new List<Ent>();
+        static (int, int, int) Key(Vector3 p) { return ((int)Math.Floor(p.x / Cell), (int)Math.Floor(p.y / Cell), (int)Math.Floor(p.z / Cell)); }
+
+        static IEnumerable<Ent> Near(Ent me)
+        {
+            foreach (var e in s_Big) yield return e;
+            float r = me.br + Cell + 1f;
+            var lo = Key(me.bc - new Vector3(r, r, r));
+            var hi = Key(me.bc + new Vector3(r, r, r));
+            for (int x = lo.Item1; x <= hi.Item1; x++)
+                for (int y = lo.Item2; y <= hi.Item2; y++)
+                    for (int z = lo.Item3; z <= hi.Item3; z++)
+                        if (s_Grid.TryGetValue((x, y, z), out var list))
+                            for (int i = 0; i < list.Count; i++) yield return list[i];
+        }
         static List<Rigidbody> s_Carried;
         static bool s_Sent; // a message was sent this step: objects may have been disabled or destroyed since the snapshot
 
@@ -634,6 +661,15 @@ namespace UnityEngine
                 byCollider[c] = e;
             }
             s_Ents = ents;
+            s_Grid.Clear();
+            s_Big.Clear();
+            foreach (var e in ents)
+            {
+                if (e.br > Cell) { s_Big.Add(e); continue; }
+                var key = Key(e.bc);
+                if (!s_Grid.TryGetValue(key, out var list)) s_Grid[key] = list = new List<Ent>();
+                list.Add(e);
+            }
             s_Sent = false;
             try
             {
@@ -697,7 +733,7 @@ namespace UnityEngine
             var contactsNow = new HashSet<Pair>();
             foreach (var me in mine)
             {
-                foreach (var o in s_Ents)
+                foreach (var o in Near(me))
                 {
                     if (s_Sent && !Valid(me.c)) break;
                     if (ReferenceEquals(o.root, me.root)) continue;
@@ -724,7 +760,7 @@ namespace UnityEngine
                         if (Valid(o.c) && Valid(me.c)) Send(o.c, "OnCollisionEnter", Make(o.c, me.c, p, -n, s, -rel));
                     }
                     if (s >= 0f || rb.m_Destroyed || rb.m_IsKinematic || !Valid(me.c) || me.c.isTrigger) continue;
-                    Resolve(rb, mine, o, s, n, other);
+                    Resolve(rb, mine, o, s, n, o.c is CharacterController ? Vector3.zero : other);
                 }
             }
             Exits(Triggers, triggersNow, mine, "OnTriggerExit", false);

@@ -111,6 +111,7 @@ namespace UnityEngine
         public bool loop, playOnAwake = true, collisionEnabled, sendCollisionMessages;
         [NonSerialized] bool m_Touched, m_Emitting, m_Collided;
         [NonSerialized] float m_PlayedAt, m_StoppedAt = float.NegativeInfinity;
+        [NonSerialized] int m_PlayFrame;
         [NonSerialized] readonly List<ParticleCollisionEvent> m_Events = new List<ParticleCollisionEvent>();
 
         public struct MainModule
@@ -155,6 +156,7 @@ namespace UnityEngine
             m_Touched = m_Emitting = true;
             m_Collided = false;
             m_PlayedAt = Time.time;
+            m_PlayFrame = Time.frameCount;
             if (withChildren) foreach (var child in Children()) child.Play(false);
         }
 
@@ -185,7 +187,7 @@ namespace UnityEngine
         {
             if (!m_Touched && playOnAwake) Play(false);
             m_Touched = true;
-            if (m_Collided || !collisionEnabled || !sendCollisionMessages || !isEmitting) return;
+            if (m_Collided || !collisionEnabled || !sendCollisionMessages || !isEmitting || Time.frameCount == m_PlayFrame) return;
             m_Collided = true;
             var hit = Cast(transform.forward) ?? Cast(Vector3.down);
             if (hit == null) return;
