@@ -93,7 +93,7 @@ namespace Example
             var model = Obj("Model", root, tag: "Enemy");
             Animator(model, ZombieAnim);
             Add<AnimatorToCBase>(model, a => a.CBase = ai);
-            var skin = Mat(Color.gray);
+            var skin = Mat(typeof(T) == typeof(GhostAI) ? new Color(1, 1, 1, 0.2f) : Color.gray);
             GameObject Mesh(string part) => Add<SkinnedMeshRenderer>(Obj(part + " Mesh", model), r => r.material = skin).gameObject;
             Mesh("Torso");
             Collider Joint(string key, Collider shape, bool limb, float healthMult)
@@ -164,7 +164,7 @@ namespace Example
             k.ThrowHand = Obj("Throw Hand", k.gameObject, 0.5f, 2.5f, 0.3f).transform;
             var rock = Obj("King Rock");
             Add<Rigidbody>(rock, r => r.mass = 5f);
-            Add<SphereCollider>(rock, c => { c.radius = 0.4f; c.isTrigger = true; });
+            Add<SphereCollider>(rock, c => c.radius = 0.4f);
             Add<KingProjectile>(rock, p => { p.Damage = 25; p.HitParticle = Prefab(Effect("Rock Shatter", 0.5f, "rock_break")); });
             Add<SoundOnBounce>(rock, s => { s.LightBounce = Sounds("rock_bounce_light"); s.HardBounce = Sounds("rock_bounce_hard"); s.HardBounceThres = 5f; });
             k.Rock = Prefab(rock);

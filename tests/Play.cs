@@ -14,6 +14,8 @@ static class Play
         Scenes.Register();
         Time.timeScale = 1f;
         ESpawner.Skip = false;
+        // ZombieAI's grab flag is static and may outlive the last test's scene
+        typeof(ZombieAI).GetField("PGrabbed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Random.InitState(1);
         SceneManager.LoadScene(index);
         Host.Frame();
@@ -44,7 +46,7 @@ static class Play
     {
         var zombie = Object.Instantiate(prefab, new Vector3(x, 0, z), Quaternion.Euler(0, 180, 0)).GetComponent<ZombieAI>();
         Host.Frame();
-        if (still) zombie.DummieToggle(true);
+        if (still) { zombie.DummieToggle(true); zombie.StopCoroutine(zombie.RepositionRoutine); }
         return zombie;
     }
 

@@ -18,6 +18,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> Routines = new List<Coroutine>();
         internal static readonly List<Tuple<Object, float>> Destroys = new List<Tuple<Object, float>>();
         internal static int Building;
+        static long Suspensions;
         static readonly List<GameObject> Deferred = new List<GameObject>();
         static readonly FrameContext Context = new FrameContext();
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -229,14 +230,16 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception ex) { Host.Exception(ex); Finish(c); return; }
                 if (!moved) { c.m_Stack.Pop(); continue; }
+                c.m_Seq = ++Suspensions;
                 switch (top.Current)
                 {
-                    case WaitForSeconds w: c.m_ResumeAt = Time.time + w.m_Seconds; return;
-                    case WaitForEndOfFrame _: c.m_EndOfFrame = true; return;
-                    case Coroutine other: if (other.m_Done) continue; c.m_WaitFor = other; return;
+                    case WaitForSeconds w: c.m_ResumeAt = Time.time + w.m_Seconds; break;
+                    case WaitForEndOfFrame _: c.m_EndOfFrame = true; break;
+                    case Coroutine other: if (other.m_Done) continue; c.m_WaitFor = other; break;
                     case IEnumerator nested: c.m_Stack.Push(nested); continue;
-                    default: c.m_ResumeAt = -1; return;
+                    default: c.m_ResumeAt = -1; break;
                 }
+                return;
             }
         }
 
@@ -246,10 +249,12 @@ namespace UnityEngine
             c.m_Owner.m_Routines.Remove(c);
         }
 
+        /// <summary> Resumes the coroutines that are due, in the order in which they were suspended. </summary>
         static void RunRoutines(bool endOfFrame)
         {
             int frame = Time.frameCount;
-            foreach (var c in Routines.ToArray())
+            var due = new List<Coroutine>();
+            foreach (var c in Routines)
             {
                 if (c.m_Done) continue;
                 if (c.m_Owner.m_Destroyed || !c.m_Owner.m_GameObject.activeInHierarchy) { Finish(c); continue; }
@@ -260,6 +265,12 @@ namespace UnityEngine
                     if (c.m_WaitFor != null && !c.m_WaitFor.m_Done) continue;
                     if (c.m_ResumeAt > 0 && Time.time < c.m_ResumeAt - 1e-5f) continue;
                 }
+                due.Add(c);
+            }
+            due.Sort((a, b) => a.m_Seq.CompareTo(b.m_Seq));
+            foreach (var c in due)
+            {
+                if (c.m_Done) continue;
                 c.m_Frame = frame;
                 Step(c);
             }

@@ -31,8 +31,8 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             Down.Clear(); Up.Clear(); CurrentFrameAxes.Clear();
-            foreach (var k in Pressed) { if (Current.Add(k)) Down.Add(k); }
             foreach (var k in Released) { if (Current.Remove(k)) Up.Add(k); }
+            foreach (var k in Pressed) { if (Current.Add(k)) Down.Add(k); }
             Pressed.Clear(); Released.Clear();
             foreach (var a in FrameAxes) CurrentFrameAxes[a.Key] = a.Value;
             FrameAxes.Clear();

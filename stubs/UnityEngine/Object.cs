@@ -227,6 +227,7 @@ namespace UnityEngine
         internal float m_ResumeAt;
         internal Coroutine m_WaitFor;
         internal int m_Frame;
+        internal long m_Seq;
     }
 
     public sealed class WaitForSeconds : YieldInstruction

@@ -50,6 +50,7 @@ public class UIWavePanel : MonoBehaviour {
 	{
 		yield return new WaitForEndOfFrame();
 		while ( AudioManager.Instance.MESource.isPlaying ) yield return new WaitForEndOfFrame();
-		AudioManager.Instance.ResupplyBGM();
+		//The boss music may have begun already
+		if ( AudioManager.Instance.BGMSource.clip != AudioManager.Instance.BGM_Boss ) AudioManager.Instance.ResupplyBGM();
 	}
 }
