@@ -17,6 +17,9 @@ static class Play
         // ZombieAI's grab flag is static and may outlive the last test's scene
         typeof(ZombieAI).GetField("PGrabbed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Random.InitState(1);
+        Host.Axis("Horizontal", 0);
+        Host.Axis("Vertical", 0);
+        foreach (var button in new[] { "Fire1", "Aim", "Sprint" }) Host.Release(button);
         SceneManager.LoadScene(index);
         Host.Frame();
         Host.Errors.Clear();

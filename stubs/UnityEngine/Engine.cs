@@ -16,7 +16,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> Routines = new List<Coroutine>();
-        internal static readonly List<Tuple<Object, float>> Destroys = new List<Tuple<Object, float>>();
+        internal static readonly List<Tuple<Object, double>> Destroys = new List<Tuple<Object, double>>();
         internal static int Building;
         static long Suspensions;
         static readonly List<GameObject> Deferred = new List<GameObject>();
@@ -233,7 +233,7 @@ namespace UnityEngine
                 c.m_Seq = ++Suspensions;
                 switch (top.Current)
                 {
-                    case WaitForSeconds w: c.m_ResumeAt = Time.time + w.m_Seconds; break;
+                    case WaitForSeconds w: c.m_ResumeAt = Time.Now + w.m_Seconds; break;
                     case WaitForEndOfFrame _: c.m_EndOfFrame = true; break;
                     case Coroutine other: if (other.m_Done) continue; c.m_WaitFor = other; break;
                     case IEnumerator nested: c.m_Stack.Push(nested); continue;
@@ -263,7 +263,7 @@ namespace UnityEngine
                 {
                     if (c.m_Frame == frame && c.m_ResumeAt <= 0 && c.m_WaitFor == null) continue;
                     if (c.m_WaitFor != null && !c.m_WaitFor.m_Done) continue;
-                    if (c.m_ResumeAt > 0 && Time.time < c.m_ResumeAt - 1e-5f) continue;
+                    if (c.m_ResumeAt > 0 && Time.Now < c.m_ResumeAt - 1e-6) continue;
                 }
                 due.Add(c);
             }
@@ -311,7 +311,7 @@ namespace UnityEngine
                 RunRoutines(true);
                 foreach (var d in Destroys.ToArray())
                 {
-                    if (d.Item2 > Time.time + 1e-5f) continue;
+                    if (d.Item2 > Time.Now + 1e-6) continue;
                     Destroys.Remove(d);
                     DestroyNow(d.Item1);
                 }

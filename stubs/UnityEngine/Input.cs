@@ -59,7 +59,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static bool anyKey { get { return Current.Count > 0; } }
+        /// <summary> Any key held; the Horizontal and Vertical axes are keys in the project's input settings. </summary>
+        public static bool anyKey { get { return Current.Count > 0 || GetAxis("Horizontal") != 0f || GetAxis("Vertical") != 0f; } }
         public static bool anyKeyDown { get { return Down.Count > 0; } }
 
         public static float GetAxis(string axisName)

@@ -6,7 +6,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time { get; private set; }
+        /// <summary> Game time kept in double, so that waits stay exact in a long session. </summary>
+        internal static double Now;
+        public static float time { get { return (float)Now; } }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get { return Host.FrameTime; } }
@@ -19,7 +21,7 @@ namespace UnityEngine
         {
             frameCount++;
             deltaTime = Host.FrameTime * timeScale;
-            time += deltaTime;
+            Now += (double)Host.FrameTime * timeScale;
             unscaledTime += Host.FrameTime;
         }
     }

@@ -41,7 +41,7 @@ namespace UnityEngine
         { return (T)Engine.Clone(original, parent, true, Tuple.Create(position, rotation)); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { if (Alive(obj) && !obj.m_Asset) Engine.Destroys.Add(Tuple.Create(obj, Time.time + t)); }
+        public static void Destroy(Object obj, float t) { if (Alive(obj) && !obj.m_Asset) Engine.Destroys.Add(Tuple.Create(obj, Time.Now + t)); }
         public static void DestroyImmediate(Object obj) { if (Alive(obj)) Engine.DestroyNow(obj); }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -224,7 +224,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal MonoBehaviour m_Owner;
         internal bool m_Done, m_EndOfFrame;
-        internal float m_ResumeAt;
+        internal double m_ResumeAt;
         internal Coroutine m_WaitFor;
         internal int m_Frame;
         internal long m_Seq;

@@ -102,7 +102,7 @@ public class WeaponProperties : MonoBehaviour
                 if (CurrentReserveAmmo > 0 & ExtraRounds) { CurrentReserveAmmo--; CurrentAmmo++; }
             }
             else {
-                CurrentAmmo = CurrentReserveAmmo;
+                CurrentAmmo += CurrentReserveAmmo;
                 CurrentReserveAmmo = 0;
             }
         }

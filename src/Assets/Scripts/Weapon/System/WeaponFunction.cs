@@ -263,7 +263,7 @@ public class WeaponFunction : MonoBehaviour {
             if (Property.AnimatorAmmoCount) CAnim.SetInteger("ReloadCurrent", Property.CurrentAmmo);
             int ReloadClamp = Property.MagAmmoSize;
             if (Property.CurrentAmmo > 0 && !Property.NoPlusOne) ReloadClamp++;
-            if(Property.CurrentReserveAmmo < ReloadClamp) ReloadClamp = Property.CurrentReserveAmmo;
+            if(Property.CurrentReserveAmmo < ReloadClamp - Property.CurrentAmmo) ReloadClamp = Property.CurrentAmmo + Property.CurrentReserveAmmo;
             if (!Property.AnimatorAmmoCount) ReloadClamp--;
 
             CAnim.SetBool("Reload", true);
