@@ -464,7 +464,6 @@ public class JobTests
         Quiet();
         var t = new GameObject("Threaded").AddComponent<ThreadedBehaviour>();
         int start = Time.frameCount;
-        var run = System.Threading.Tasks.Task.Run(() => { });
         Wait(1);
         Assert.Equal(start + 30, Time.frameCount);
         Assert.Empty(Host.Errors);
