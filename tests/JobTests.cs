@@ -196,6 +196,7 @@ public class JobTests
         Wait(0.8f);
         Assert.Contains(All<GameObject>(), g => g.name == "Hand Grenade(Clone)");
         Wait(3.5f);
+        Assert.True(Heard("grenade_bounce_hard"));
         Assert.True(Heard("explosion"));
         Assert.True(p.CurrentWeapon.gameObject.activeSelf);
     }
