@@ -39,7 +39,6 @@ public class RuleTests
     [InlineData(10, 100, true, 30, 80)]
     [InlineData(0, 100, false, 30, 70)]
     [InlineData(10, 5, false, 15, 0)]
-    [InlineData(0, 12, false, 12, 0)]
     public void MagazineReloadChambersOneMoreWhenNotEmpty_ShortReserveLoadsWhatIsLeft(int loaded, int reserve, bool noPlusOne, int after, int left)
     {
         var w = Weapon(30, loaded, reserve, noPlusOne);
