@@ -102,13 +102,16 @@ namespace UnityEngine
         #region Lifecycle
         internal static void Added(Component c)
         {
-            if (c is MonoBehaviour b)
-            {
-                var m = Method(b.GetType(), "Update", null);
-                if (m != null && m.ReturnType == typeof(void)) b.m_Update = (Action)Delegate.CreateDelegate(typeof(Action), b, m);
-                Behaviours.Add(b);
-            }
+            if (c is MonoBehaviour b) Track(b);
             if (Building == 0 && !c.m_GameObject.m_Asset && c.m_GameObject.activeInHierarchy) Wake(c);
+        }
+
+        /// <summary> Enlists a new behaviour for the frame, with its Update (if any) bound once. </summary>
+        static void Track(MonoBehaviour b)
+        {
+            var m = Method(b.GetType(), "Update", null);
+            if (m != null && m.ReturnType == typeof(void)) b.m_Update = (Action)Delegate.CreateDelegate(typeof(Action), b, m);
+            Behaviours.Add(b);
         }
 
         static void Wake(Component c)
@@ -414,12 +417,7 @@ namespace UnityEngine
                 if (c is Behaviour b) ((Behaviour)copy).m_Enabled = b.m_Enabled;
                 g.Attach(copy);
                 map[c] = copy;
-                if (copy is MonoBehaviour mb)
-                {
-                    var m = Method(mb.GetType(), "Update", null);
-                    if (m != null && m.ReturnType == typeof(void)) mb.m_Update = (Action)Delegate.CreateDelegate(typeof(Action), mb, m);
-                    Behaviours.Add(mb);
-                }
+                if (copy is MonoBehaviour mb) Track(mb);
             }
             foreach (var t in src.m_Transform.m_Children)
             {

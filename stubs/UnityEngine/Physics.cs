@@ -585,7 +585,6 @@ namespace UnityEngine
         }
 
         static readonly HashSet<Pair> Triggers = new HashSet<Pair>(), Contacts = new HashSet<Pair>();
-        static List<Ent> s_Ents;
         /// <summary> Broad phase: the step's colliders by cell of their bounding sphere's centre; big ones apart. </summary>
         const float Cell = 4f;
         static readonly Dictionary<(int, int, int), List<Ent>> s_Grid = new Dictionary<(int, int, int), List<Ent>>();
@@ -660,7 +659,6 @@ namespace UnityEngine
                 ents.Add(e);
                 byCollider[c] = e;
             }
-            s_Ents = ents;
             s_Grid.Clear();
             s_Big.Clear();
             foreach (var e in ents)
@@ -684,7 +682,7 @@ namespace UnityEngine
                 foreach (var e in ents)
                     if (e.c is CharacterController && Valid(e.c)) { e.Update(); Detect(new List<Ent> { e }, null); }
             }
-            finally { s_Ents = null; s_Carried = null; }
+            finally { s_Carried = null; }
         }
 
         static void Simulate(Rigidbody rb, List<Ent> mine, float dt)
